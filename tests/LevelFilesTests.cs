@@ -26,11 +26,21 @@ public class LevelFilesTests : GameTest
         CLevel level = OpenLevel(name, CGlobalVar.EPlayMode.Normal);
         if (Status(level) == "Tutorial")
         {
-            // A tutorial lays its own solution and plays it: every sheep reaches an exit.
-            CSheep[] sheep = Field<CSheep[]>(level, "m_Sheep").Where(s => s != null).ToArray();
-            for (int frame = 0; frame < 600 && !sheep.All(s => s.GetStatus() == CSheep.EStatus.Completed); frame++)
+            // A tutorial lays its own solution and plays it: no sheep dies, and after the win it
+            // starts again at once.
+            CSheep[] all = Field<CSheep[]>(level, "m_Sheep").Where(s => s != null).ToArray();
+            CSheep sheep = all[0];
+            Vector2 start = level.m_UICanvasGrid.GetCellPosition(sheep.GetInitialCell());
+            int restarts = 0;
+            for (int frame = 0; frame < 600; frame++)
+            {
+                float before = ((Vector2)sheep.transform.position - start).magnitude;
                 World.Step();
-            Assert.All(sheep, s => Assert.Equal(CSheep.EStatus.Completed, s.GetStatus()));
+                Assert.DoesNotContain(all, s => s.GetStatus() == CSheep.EStatus.Dead);
+                if (before > level.m_UICanvasGrid.m_CellSize && ((Vector2)sheep.transform.position - start).magnitude < level.m_UICanvasGrid.m_CellSize / 2)
+                    restarts++;
+            }
+            Assert.True(restarts >= 1);
             return;
         }
         Do("tap ButtonRun");
