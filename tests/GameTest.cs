@@ -73,3 +73,23 @@ public abstract class GameTest
         return printed;
     }
 }
+
+public abstract class LevelTest : GameTest
+{
+    /// <summary>The screen point of a board cell, counted from the first sheep's start cell.</summary>
+    protected static Vector2 At(CLevel level, int x, int y)
+    {
+        Vector2Int start = level.m_Sheep[0].GetInitialCell();
+        return level.m_UICanvasGrid.GetCellPosition(new Vector2Int(start.x + x, start.y + y));
+    }
+
+    protected static Vector2Int CellAt(CLevel level, int x, int y) => new Vector2Int(level.m_Sheep[0].GetInitialCell().x + x, level.m_Sheep[0].GetInitialCell().y + y);
+
+    protected static int BankCount(CLevel level, int bank)
+    {
+        Transform number = level.m_BankContainers[bank].transform.Find("ImageNumber");
+        if (!number.gameObject.activeSelf)
+            return level.GetOrderFromBank(bank) ? 1 : 0;
+        return number.GetComponent<UnityEngine.UI.Image>().sprite.name[6] - '0';
+    }
+}
