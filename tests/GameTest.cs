@@ -14,6 +14,8 @@ public abstract class GameTest
 {
     protected GameTest()
     {
+        World.Reset();
+        Player.TakePrinted();
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "sheep-tests-playerprefs.txt");
         PlayerPrefs.DeleteAll();
         CGlobalVar.m_MusicController = null;
