@@ -26,7 +26,6 @@ public abstract class GameTest
         CGlobalVar.EnableMusic(true);
         CGlobalVar.EnableSounds(true);
         NewStringManager();
-        UnityEngine.Random.InitState(7);
     }
 
     /// <summary>As at the next start of the program: the language is read again from PlayerPrefs.</summary>

@@ -17,9 +17,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random s_Random = new System.Random();
-
-        public static void InitState(int seed) => s_Random = new System.Random(seed);
+        static readonly System.Random s_Random = new System.Random();
 
         /// <summary>The upper bound is excluded.</summary>
         public static int Range(int minInclusive, int maxExclusive) => minInclusive >= maxExclusive ? minInclusive : s_Random.Next(minInclusive, maxExclusive);
@@ -30,10 +28,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
-        Escape,
-        Return,
-        Space
+        Escape
     }
 
     public static class Input

@@ -124,8 +124,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public static class SceneManager
@@ -160,8 +159,6 @@ namespace UnityEngine.Video
         public event EventHandler loopPointReached;
         public VideoClip clip;
         double m_Elapsed = -1;
-
-        public bool isPlaying => m_Elapsed >= 0;
 
         public void Play()
         {
