@@ -150,15 +150,6 @@ public class BoardRulesTests : LevelTest
         Assert.DoesNotContain("sound", Do("tap ButtonHint"));
     }
 
-    static void RunAndStopThrice()
-    {
-        for (int i = 0; i < 3; i++)
-        {
-            Do("tap ButtonRun");
-            Do("tap ButtonStop");
-        }
-    }
-
     [Fact]
     public void ALevelIsLostWhenACaptiveIsLeftOrASheepDiesAndATutorialReplaysTwoSecondsAfterALoss()
     {

@@ -50,12 +50,7 @@ public abstract class GameTest
     protected static List<CAsset> Assets(CLevel level) => new List<CAsset>(Field<CAsset[]>(level, "m_Assets")).FindAll(o => o != null);
     protected static string Status(CLevel level) => Field<object>(level, "m_Status").ToString();
 
-    protected static Vector2 Centre(GameObject go)
-    {
-        Vector3[] c = new Vector3[4];
-        ((RectTransform)go.transform).GetWorldCorners(c);
-        return (c[0] + c[2]) * 0.5f;
-    }
+    protected static Vector2 Centre(GameObject go) => Player.Centre(go);
 
     protected static string Click(Vector2 p) => Do($"click {p.x.ToString(System.Globalization.CultureInfo.InvariantCulture)} {p.y.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
 
@@ -78,11 +73,7 @@ public abstract class GameTest
 public abstract class LevelTest : GameTest
 {
     /// <summary>The screen point of a board cell, counted from the first sheep's start cell.</summary>
-    protected static Vector2 At(CLevel level, int x, int y)
-    {
-        Vector2Int start = level.m_Sheep[0].GetInitialCell();
-        return level.m_UICanvasGrid.GetCellPosition(new Vector2Int(start.x + x, start.y + y));
-    }
+    protected static Vector2 At(CLevel level, int x, int y) => level.m_UICanvasGrid.GetCellPosition(CellAt(level, x, y));
 
     protected static Vector2Int CellAt(CLevel level, int x, int y) => new Vector2Int(level.m_Sheep[0].GetInitialCell().x + x, level.m_Sheep[0].GetInitialCell().y + y);
 
@@ -92,5 +83,15 @@ public abstract class LevelTest : GameTest
         if (!number.gameObject.activeSelf)
             return level.GetOrderFromBank(bank) ? 1 : 0;
         return number.GetComponent<UnityEngine.UI.Image>().sprite.name[6] - '0';
+    }
+
+    /// <summary>Three runs counted since the last hint make it available again.</summary>
+    protected static void RunAndStopThrice()
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            Do("tap ButtonRun");
+            Do("tap ButtonStop");
+        }
     }
 }

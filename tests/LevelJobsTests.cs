@@ -143,11 +143,7 @@ public class LevelJobsTests : LevelTest
         Assert.Contains("sound: OrderPut", Do("tap ButtonHint"));
         Assert.All(Orders(level), o => Assert.Equal(COrder.EStatus.Bank, o.GetStatus()));
 
-        for (int i = 0; i < 3; i++)
-        {
-            Do("tap ButtonRun");
-            Do("tap ButtonStop");
-        }
+        RunAndStopThrice();
         Assert.Equal("Hint", level.m_ButtonHint.GetComponent<Image>().sprite.name);
         Assert.Contains("sound: Hint", Do("tap ButtonHint"));
         COrder hinted = Orders(level).Single(o => o.GetStatus() == COrder.EStatus.Set);

@@ -116,7 +116,7 @@ public static class Player
         return TakePrinted();
     }
 
-    static Vector2 Centre(GameObject go)
+    public static Vector2 Centre(GameObject go)
     {
         Vector3[] c = new Vector3[4];
         ((RectTransform)go.transform).GetWorldCorners(c);
@@ -151,7 +151,7 @@ public static class Player
             }
             Vector3[] c = new Vector3[4];
             ((RectTransform)go.transform).GetWorldCorners(c);
-            Vector2 centre = (c[0] + c[2]) * 0.5f;
+            Vector2 centre = Centre(go);
             line += string.Format(CultureInfo.InvariantCulture, " @({0:0},{1:0}) {2:0}x{3:0}", centre.x, centre.y, Math.Abs(c[2].x - c[0].x), Math.Abs(c[2].y - c[0].y));
             float angle = go.transform.rotation.ClockwiseDegrees;
             if (angle != 0)
