@@ -84,7 +84,7 @@ public class CCell
     /// </summary>
     public   bool    CanReceiveOrder()
     {
-        if (m_Type == ECellType.Exit)
+        if (m_Type != ECellType.Ground)
         {
             return false;
         }

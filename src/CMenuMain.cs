@@ -66,8 +66,8 @@ public class CMenuMain : MonoBehaviour
         {
             CGlobalVar.EnableMusic(false);
             SetMusicIcon(false);
-            // The music controller is used here without a null check, unlike in Start.
-            CGlobalVar.m_MusicController.Stop();
+            if (null != CGlobalVar.m_MusicController)
+                CGlobalVar.m_MusicController.Stop();
             PlayerPrefs.SetInt("SettingMusicOnOff", 0);
         }
         else
@@ -75,7 +75,8 @@ public class CMenuMain : MonoBehaviour
             CGlobalVar.EnableMusic(true);
             SetMusicIcon(true);
             // Turning music back on always starts the menu track, since this screen is a menu.
-            CGlobalVar.m_MusicController.PlayMusic(CMusicController.EMusic.Menu, false);
+            if (null != CGlobalVar.m_MusicController)
+                CGlobalVar.m_MusicController.PlayMusic(CMusicController.EMusic.Menu, false);
             PlayerPrefs.SetInt("SettingMusicOnOff", 1);
         }
     }
@@ -114,8 +115,8 @@ public class CMenuMain : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             // this call sends the app to the background
-            var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            using var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            using AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             // moveTaskToBack(true) sends the whole task to the background whatever activity is at
             // its root.
             activity.Call<bool>("moveTaskToBack", true);

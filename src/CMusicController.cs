@@ -85,9 +85,9 @@ public class CMusicController : MonoBehaviour
         // we stop currently playing music
         if (null != m_AudioSource)
             m_AudioSource.Stop();
+        m_CurrentMusic = EMusic.None;
 
-        // m_CurrentMusic changes only when a clip really starts, so a missing clip leaves the old
-        // value in place.
+        // m_CurrentMusic names a track only when its clip really starts.
         if ((null != musicToPlay) && (null != m_AudioSource))
         {
             // we give new music to AudioSource and play it

@@ -201,7 +201,7 @@ public class CSceneController : MonoBehaviour
     public void DebugLockAllLevels()
     {
         // all levels from the 4th on are locked
-        for (int i = 3; i < m_AllLevelsNames.Length; i++)
+        for (int i = 4; i < m_AllLevelsNames.Length; i++)
         {
             m_AllLevelsLockedStatus[i] = false;
 

@@ -367,8 +367,7 @@ public class CSheep : MonoBehaviour
                     }
                     else
                     {
-                        // Being shot does not return early. Orders and assets on the same cell are
-                        // still processed even after the status becomes Dead.
+                        // A sheep shot here takes no order on this cell.
                         if (m_Status != EStatus.Jumping && m_Level.BadguyCanShootHere (m_Cell))
                         {
                             OnDie(EDeath.ShotByBadguy);
@@ -377,7 +376,7 @@ public class CSheep : MonoBehaviour
                         // Orders put here?
                         COrder O = m_Level.GetOrderPutOnCell(m_Cell);
                         // Orders are ignored while jumping, so a jump passes over them.
-                        if (O && m_Status != EStatus.Jumping)
+                        if (O && m_Status != EStatus.Jumping && m_Status != EStatus.Dead)
                         {
                             switch (O.m_Data.m_Type)
                             {

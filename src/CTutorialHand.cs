@@ -97,6 +97,7 @@ public class CTutorialHand : MonoBehaviour
             {
                 m_CurrentAction = EAction.AnimTouchCellRemoveOrder;
                 m_CurrentActionElapsedTime = 0;
+                m_CurrentSelectedOrder = OrderToRemove;
                 return true;
             }
         }
@@ -141,6 +142,8 @@ public class CTutorialHand : MonoBehaviour
                 m_CurrentTarget = ButtonRun.transform.position;
                 m_CurrentActionElapsedTime = 0;
                 m_CurrentSelectedOrder = null;
+                m_CurrentActionTotalTime = ((Vector2)(transform.position - ButtonRun.transform.position)).magnitude / 500;
+                return true;
             }
             else
             {

@@ -78,6 +78,13 @@ public class BoardRulesTests : LevelTest
         CLevel level = OpenLevel("Level_03_04");
         Assert.Contains("log: Poor sheep is dead!DownInTheWater\nsound: SheepWater", RunWith(level, false, 1.5f));
         Assert.False(level.m_Sheep[0].gameObject.activeSelf);
+
+        // Shot on the cell of its jump order: it takes no order and stays dead.
+        level = OpenBoard(Column(5) + "<ground cx=\"1\" cy=\"2\"/><exit cx=\"0\" cy=\"4\"/><pj2 cx=\"0\" cy=\"0\"/><arrow_jump cx=\"0\" cy=\"2\"/><badguy cx=\"1\" cy=\"2\" rot=\"270\"/>");
+        printed = RunWith(level, true, 2f);
+        Assert.Contains("dead!ShotByBadguy", printed);
+        Assert.DoesNotContain("SheepJump", printed);
+        Assert.Equal(CSheep.EStatus.Dead, level.m_Sheep[0].GetStatus());
     }
 
     [Fact]

@@ -169,6 +169,7 @@ public class LevelJobsTests : LevelTest
         Assert.True(Near(At(level, 1, 1), hand));
         Click(At(level, 1, 1));
         Click(At(level, 0, 1));
+        Assert.False(Near(Find("ButtonRun").transform.position, hand));   // 500 units a second
         Do("wait 3");
         Assert.True(Near(Find("ButtonRun").transform.position, hand));
         Do("tap ButtonRun");
@@ -224,6 +225,14 @@ public class LevelJobsTests : LevelTest
         Do("tap ButtonHelp");
         Do("tap ButtonTuto4");
         Assert.Equal("Las ovejas azules pueden saltar obstáculos pero no vallas.", Find("TutorialText").GetComponent<Text>().text);
+
+        Player.Start();
+        Do("tap ButtonOptions");
+        Do("pick DropdownLanguage 5");
+        Do("key Escape");
+        Do("tap ButtonHelp");
+        Do("tap ButtonTuto6");
+        Assert.StartsWith("As ovelhas verdes", Find("TutorialText").GetComponent<Text>().text);
     }
 
     [Fact]

@@ -100,7 +100,7 @@ public class MenuJobsTests : GameTest
         Assert.Equal("Menu_Levels", World.SceneName);
         Assert.Equal(0, PlayerPrefs.GetInt("Ending_l", 1));
         Assert.Equal(1, PlayerPrefs.GetInt("Level_01_02_tuto_l", 1));
-        Assert.Equal(0, PlayerPrefs.GetInt("Level_01_03_tuto_l", 1));
+        Assert.Equal(1, PlayerPrefs.GetInt("Level_01_03_tuto_l", 0));
     }
 
     [Fact]

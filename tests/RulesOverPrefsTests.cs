@@ -75,6 +75,12 @@ public class RulesOverPrefsTests : GameTest
             System.Environment.SetEnvironmentVariable("LC_ALL", null);
             System.Environment.SetEnvironmentVariable("LANG", "de_DE.UTF-8");
             Assert.Equal(CStringManager.Lng.German, CStringManager.Instance.GetLanguage());
+            foreach (string chinese in new[] { "zh_CN.UTF-8", "zh_TW.UTF-8" })
+            {
+                System.Environment.SetEnvironmentVariable("LANG", chinese);
+                NewStringManager();
+                Assert.Equal(CStringManager.Lng.Chinese, CStringManager.Instance.GetLanguage());
+            }
 
             PlayerPrefs.SetString("Language", "sp");
             NewStringManager();

@@ -139,6 +139,8 @@ namespace Localization
             switch (Application.systemLanguage)
             {
                 case SystemLanguage.Chinese:
+                case SystemLanguage.ChineseSimplified:
+                case SystemLanguage.ChineseTraditional:
                     NewLang = Lng.Chinese;
                     break;
                 case SystemLanguage.English:
@@ -335,7 +337,7 @@ namespace Localization
             m_Strings.Add(new CLocalizedString(Lng.Portuguese, "STR_TUTO_BREAK",
                 "As ovelhas vermelhas destroem tudo em seu caminho, mesmo os fazendeiros... se eles não as virem."));
             m_Strings.Add(new CLocalizedString(Lng.Portuguese, "STR_TUTO_FIRE",
-                "As ovelhas vermelhas podem pegar disparar contra os agricultores, mas tem cuidado com os reféns."));
+                "As ovelhas verdes podem pegar disparar contra os agricultores, mas tem cuidado com os reféns."));
             m_Strings.Add(new CLocalizedString(Lng.Portuguese, "STR_TUTO_MULTISHEEP",
                 "Você pode controlar várias ovelhas em cada nível."));
             m_Strings.Add(new CLocalizedString(Lng.Portuguese, "STR_TUTO_MULTISHEEP2",

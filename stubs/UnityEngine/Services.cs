@@ -71,7 +71,7 @@ namespace UnityEngine
     /// <summary>Kept in a file, one "key, type, value" line each, so that they last from one run to the next.</summary>
     public static class PlayerPrefs
     {
-        static string s_FilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SheepGame", "PlayerPrefs.txt");
+        static string s_FilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "SheepGame", "PlayerPrefs.txt");
         static Dictionary<string, object> s_Values;
 
         public static string FilePath
@@ -258,6 +258,8 @@ namespace UnityEngine
         Portuguese,
         Russian,
         Spanish,
+        ChineseSimplified,
+        ChineseTraditional,
         Unknown
     }
 
@@ -271,7 +273,7 @@ namespace UnityEngine
                 string culture = new[] { "LC_ALL", "LC_MESSAGES", "LANG" }.Select(Environment.GetEnvironmentVariable).FirstOrDefault(v => !string.IsNullOrEmpty(v)) ?? CultureInfo.CurrentUICulture.Name;
                 switch (culture.Length >= 2 ? culture.Substring(0, 2).ToLowerInvariant() : "")
                 {
-                    case "zh": return SystemLanguage.Chinese;
+                    case "zh": return culture.Length < 3 ? SystemLanguage.Chinese : new[] { "TW", "HK", "MO", "Hant" }.Any(culture.Contains) ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
                     case "en": return SystemLanguage.English;
                     case "fr": return SystemLanguage.French;
                     case "de": return SystemLanguage.German;
@@ -293,7 +295,7 @@ namespace UnityEngine
     }
 
     /// <summary>No phone here: a call prints what it asked of Android.</summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         readonly string m_Name;
         public AndroidJavaObject(string className, params object[] args) { m_Name = className; }
@@ -303,6 +305,8 @@ namespace UnityEngine
             World.Print("android: " + methodName + "(" + string.Join(", ", args) + ") on " + m_Name);
             return default;
         }
+
+        public void Dispose() { }
 
         public T GetStatic<T>(string fieldName) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(m_Name + "." + fieldName) : default;
     }
