@@ -153,9 +153,9 @@ public class CAsset : MonoBehaviour {
 		m_CenterPosition = Position;
 		// The sprite's aspect ratio is kept and its longer side fits the cell, e.g. a 2x1 sprite
 		// in a 100 px cell gets 100x50.
-		Image obj = gameObject.GetComponent<Image>();
-		float ImageBoundsSizeX = obj.sprite.bounds.size.x;
-		float ImageBoundsSizeY = obj.sprite.bounds.size.y;
+		Image AssetImage = gameObject.GetComponent<Image>();
+		float ImageBoundsSizeX = AssetImage.sprite.bounds.size.x;
+		float ImageBoundsSizeY = AssetImage.sprite.bounds.size.y;
 		if (ImageBoundsSizeX >= ImageBoundsSizeY) {
 			m_Size.x = CellSize;
 			m_Size.y = m_Size.x * ImageBoundsSizeY / ImageBoundsSizeX;

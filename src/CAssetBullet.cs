@@ -39,14 +39,14 @@ public class CAssetBullet : MonoBehaviour
     public bool CheckCollision(CAsset Asset)
     {
         Vector2Int Cell = Asset.GetCell();
-        CCell CellTemp = CGlobalVar.m_Level.m_UICanvasGrid.GetCell(Cell.x, Cell.y);
-        if (CellTemp == null)
+        CCell AssetCell = CGlobalVar.m_Level.m_UICanvasGrid.GetCell(Cell.x, Cell.y);
+        if (AssetCell == null)
         {
             return false;
         }
 
         RectTransform Rect1 = gameObject.transform as RectTransform;
-        RectTransform Rect2 = CellTemp.m_gameObject.transform as RectTransform;
+        RectTransform Rect2 = AssetCell.m_gameObject.transform as RectTransform;
 
         // The test uses the asset's whole grid cell rect, not the asset's own rect.
         return Helpers.rectOverlaps(Rect1, Rect2);

@@ -46,9 +46,9 @@ public class CAssetWall : MonoBehaviour {
 
 		// Set initail position and size
 		m_CenterPosition = Position;
-		Image obj = gameObject.GetComponent<Image>();
-		float ImageBoundsSizeX = obj.sprite.bounds.size.x;
-		float ImageBoundsSizeY = obj.sprite.bounds.size.y;
+		Image WallImage = gameObject.GetComponent<Image>();
+		float ImageBoundsSizeX = WallImage.sprite.bounds.size.x;
+		float ImageBoundsSizeY = WallImage.sprite.bounds.size.y;
 		if (ImageBoundsSizeX >= ImageBoundsSizeY) {
 			m_Size.x = CellSize;
 			m_Size.y = m_Size.x * ImageBoundsSizeY / ImageBoundsSizeX;
@@ -83,12 +83,12 @@ public class CAssetWall : MonoBehaviour {
 
 		m_Status = NewStatus;
 		if (m_Status == EStatus.Broken) {
-			Image obj = gameObject.GetComponent<Image>();
-			obj.sprite = m_SpriteBroken;
+			Image WallImage = gameObject.GetComponent<Image>();
+			WallImage.sprite = m_SpriteBroken;
 		}
 		if (m_Status == EStatus.Default) {
-			Image obj = gameObject.GetComponent<Image>();
-			obj.sprite = m_SpriteDefault;
+			Image WallImage = gameObject.GetComponent<Image>();
+			WallImage.sprite = m_SpriteDefault;
 		}
 	}
 

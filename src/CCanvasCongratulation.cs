@@ -17,7 +17,7 @@ public class CCanvasCongratulation : MonoBehaviour {
 	/// Moves the image toward the parent's origin, covering a part of the remaining distance each
 	/// frame. It stops within 0.05 units, since easing alone never lands exactly on the target.
 	/// </summary>
-	System.Collections.IEnumerator MyCoroutine() {
+	System.Collections.IEnumerator SlideImageIn() {
         Vector3 target = new Vector3(0f, 0f, 0f);
         while ( Vector3.Distance(m_UIImage.transform.localPosition, target) > 0.05f) {
             // The step is 10 * deltaTime, so at 60 fps about a sixth of the gap closes each frame.
@@ -27,6 +27,6 @@ public class CCanvasCongratulation : MonoBehaviour {
     }
  	
 	 public void Show() {
-		 StartCoroutine(MyCoroutine());
+		 StartCoroutine(SlideImageIn());
 	 }
 }

@@ -130,24 +130,24 @@ public class CCanvasGrid : MonoBehaviour
         
         // Extra room kept free along the barn's axis; with the default Top position 60 is taken
         // from the height only.
-        float dise = 0f;
-        float dise2 = 0f;
+        float barnSpaceX = 0f;
+        float barnSpaceY = 0f;
         if (m_BarnPosition == EBarnPosition.Right || m_BarnPosition == EBarnPosition.Left)
         {
-            dise = 60f;
-            dise2 = 0f;
+            barnSpaceX = 60f;
+            barnSpaceY = 0f;
         }
 
         if (m_BarnPosition == EBarnPosition.Top || m_BarnPosition == EBarnPosition.Bottom)
         {
-            dise = 0f;
-            dise2 = 60f;
+            barnSpaceX = 0f;
+            barnSpaceY = 60f;
         }
 
         // Cell size in pixels: for a 1200-wide rect at scale 1 with 8 columns and a gap of 2,
         // (1200 - 7*2 - 0) / 8 = 148.25.
-        float cellsizex = (parentRT.rect.width*m_CanvasScaleFactor - (m_WidthMax - 1)*m_SpaceBetweenCells - dise)  / m_WidthMax;
-        float cellsizey = (parentRT.rect.height * m_CanvasScaleFactor - (m_HeightMax - 1) * m_SpaceBetweenCells - dise2) / m_HeightMax;
+        float cellsizex = (parentRT.rect.width*m_CanvasScaleFactor - (m_WidthMax - 1)*m_SpaceBetweenCells - barnSpaceX)  / m_WidthMax;
+        float cellsizey = (parentRT.rect.height * m_CanvasScaleFactor - (m_HeightMax - 1) * m_SpaceBetweenCells - barnSpaceY) / m_HeightMax;
 
         // The smaller of the two sizes is used for both axes, so cells stay square and the whole
         // grid fits.
@@ -172,21 +172,19 @@ public class CCanvasGrid : MonoBehaviour
                     float zrot = m_CellsArray[GetCellIndex(i, j)].m_Rotation;
                     Quaternion rot = Quaternion.AngleAxis(zrot, Vector3.back);
 
-                    GameObject go1 = Instantiate(m_PrefabCell, Vector3.zero, rot);
+                    GameObject cellObject = Instantiate(m_PrefabCell, Vector3.zero, rot);
 
                     // we set appropriate size
-                    go1.transform.SetParent(m_Level.m_LayerFloor.transform, true);
+                    cellObject.transform.SetParent(m_Level.m_LayerFloor.transform, true);
 
-                    RectTransform rt = go1.transform as RectTransform;
+                    RectTransform rt = cellObject.transform as RectTransform;
                     rt.sizeDelta = new Vector2(cellsizex, cellsizex);
                     rt.anchoredPosition = new Vector2(pos_x, pos_y);
 
                     // we compute world corner in order to store min and max corners of all cells
-                    RectTransform rt1 = go1.GetComponent<RectTransform>();
-
                     // World corners feed the bounding box of all real cells and the per-cell
                     // centre and size used by CCell.IsInside.
-                    rt1.GetWorldCorners(v);
+                    rt.GetWorldCorners(v);
                     Vector2 centerPos = (v[0]+v[2]) *0.5f;
                     Vector2 size = v[2] - v[0];
                     size.x = Mathf.Abs(size.x);
@@ -209,39 +207,36 @@ public class CCanvasGrid : MonoBehaviour
                         m_CellsYMax = tmp;
 
 
-                    GameObject go2 = null;
-                    GameObject go3 = null;
+                    GameObject exitDeco = null;
+                    GameObject exitDecoOver = null;
 
                     if (m_CellsArray[GetCellIndex(i, j)].m_Type == CCell.ECellType.Exit)
                     {
-                        go2 = Instantiate(m_PrefabCellExitDeco, Vector3.zero, rot);
-                        go3 = Instantiate(m_PrefabCellExitDecoOver, Vector3.zero, rot);
+                        exitDeco = Instantiate(m_PrefabCellExitDeco, Vector3.zero, rot);
+                        exitDecoOver = Instantiate(m_PrefabCellExitDecoOver, Vector3.zero, rot);
 
-                        go2.transform.SetParent(m_Level.m_LayerAssets.transform, true);
-                        go3.transform.SetParent(m_Level.m_LayerAssets.transform, true);
+                        exitDeco.transform.SetParent(m_Level.m_LayerAssets.transform, true);
+                        exitDecoOver.transform.SetParent(m_Level.m_LayerAssets.transform, true);
 
-                        float ratio_y = 1f;
-                        float ratio_x = 1f;
-                        // Fixed aspect ratios scale the exit decoration up from the cell size;
-                        // width uses ratio_y and height uses ratio_x.
-                        ratio_x = 472f / 138f;
-                        ratio_y = ratio_x * 510f / 472f;
+                        // Fixed aspect ratios scale the exit decoration up from the cell size.
+                        float heightRatio = 472f / 138f;
+                        float widthRatio = heightRatio * 510f / 472f;
 
-                        RectTransform rt2 = go2.transform as RectTransform;
-                        rt2.sizeDelta = new Vector2(cellsizex * ratio_y, cellsizex * ratio_x);
-                        rt2.anchoredPosition = new Vector2(pos_x, pos_y);
+                        RectTransform exitDecoRT = exitDeco.transform as RectTransform;
+                        exitDecoRT.sizeDelta = new Vector2(cellsizex * widthRatio, cellsizex * heightRatio);
+                        exitDecoRT.anchoredPosition = new Vector2(pos_x, pos_y);
 
-                        RectTransform rt3 = go3.transform as RectTransform;
-                        rt3.sizeDelta = rt2.sizeDelta;
-                        rt3.anchoredPosition = rt2.anchoredPosition;
+                        RectTransform exitDecoOverRT = exitDecoOver.transform as RectTransform;
+                        exitDecoOverRT.sizeDelta = exitDecoRT.sizeDelta;
+                        exitDecoOverRT.anchoredPosition = exitDecoRT.anchoredPosition;
 
                         // The overlay is moved to this canvas after positioning so it draws above
                         // the level layers.
-                        go3.transform.SetParent(this.gameObject.transform, true);
+                        exitDecoOver.transform.SetParent(this.gameObject.transform, true);
                     }
 
 
-                    m_CellsArray[GetCellIndex(i, j)].Set(go1, go2, i, j, centerPos, size);
+                    m_CellsArray[GetCellIndex(i, j)].Set(cellObject, exitDeco, i, j, centerPos, size);
                 }
                 pos_x += m_SpaceBetweenCells + cellsizex / m_CanvasScaleFactor;
             }
@@ -249,8 +244,7 @@ public class CCanvasGrid : MonoBehaviour
         }
 
         Vector3[] v2 = new Vector3[4];
-        RectTransform rt4 = this.GetComponent<RectTransform>();
-        rt4.GetWorldCorners(v2);
+        parentRT.GetWorldCorners(v2);
         // Screen-space centre of the grid; GetCell(Vector3) and GetCellPosition measure from it.
         m_GridCenterScreenSpace = (v2[0]+v2[2])*0.5f;
     }
@@ -353,19 +347,19 @@ public class CCanvasGrid : MonoBehaviour
             int cellX = offsetx + XmlHelper.GetAttributeInt(node, "cx", 0);
             int cellY = offsety + XmlHelper.GetAttributeInt(node, "cy", 0);
 
-            float rotSmoothed = (float)(XmlHelper.GetAttributeInt(node, "rot", 0));
+            float rawAngle = XmlHelper.GetAttributeInt(node, "rot", 0);
             CGlobalVar.EDirection rot = CGlobalVar.EDirection.Top;
             // Angles within 5 degrees of 90, 180 or 270 pick that direction; anything else,
             // including missing rot, means Top.
-            if (Mathf.Abs(rotSmoothed - 90.0f) < 5)
+            if (Mathf.Abs(rawAngle - 90.0f) < 5)
             {
                 rot = CGlobalVar.EDirection.Right;
             }
-            if (Mathf.Abs(rotSmoothed - 180.0f) < 5)
+            if (Mathf.Abs(rawAngle - 180.0f) < 5)
             {
                 rot = CGlobalVar.EDirection.Down;
             }
-            if (Mathf.Abs(rotSmoothed - 270.0f) < 5)
+            if (Mathf.Abs(rawAngle - 270.0f) < 5)
             {
                 rot = CGlobalVar.EDirection.Left;
             }
@@ -395,7 +389,7 @@ public class CCanvasGrid : MonoBehaviour
                 m_CellsArray[GetCellIndex(cellX, cellY)].SetType(CCell.ECellType.Exit);
                 // The exit keeps the raw angle rather than the snapped direction, and Init uses it
                 // to rotate the tile.
-                m_CellsArray[GetCellIndex(cellX, cellY)].m_Rotation = rotSmoothed;
+                m_CellsArray[GetCellIndex(cellX, cellY)].m_Rotation = rawAngle;
             }
             else if (node.Name == "arrow")
             {

@@ -95,11 +95,11 @@ public class CCell
             return false;
         }
 
-        CAsset aa = CGlobalVar.m_Level.GetAssetPutOnCell(new Vector2Int(m_i, m_j));
+        CAsset Asset = CGlobalVar.m_Level.GetAssetPutOnCell(new Vector2Int(m_i, m_j));
 
-        if (aa != null)
+        if (Asset != null)
         {
-            switch (aa.m_Data.m_Type)
+            switch (Asset.m_Data.m_Type)
             {
                 case CAsset.EType.Hole:
                     return false;

@@ -40,16 +40,16 @@ public class CGridLevelsContent : MonoBehaviour
                     IsLevelVideo = true;
                 }
 
-                GameObject prefab = Instantiate(m_PrefabButtonLevel, transform);
+                GameObject buttonObject = Instantiate(m_PrefabButtonLevel, transform);
 
                 bool IsLevelLocked = m_SceneController.IsLevelLocked(i);
 
-                CButtonLevel button = prefab.GetComponent<CButtonLevel>();
+                CButtonLevel button = buttonObject.GetComponent<CButtonLevel>();
 
                 // Displayed number is one less than the index, since index 0 is the opening video.
                 button.SetLevelNum(i - 1, IsLevelLocked, IsLevelVideo);
 
-                Button unityButton = prefab.GetComponent<Button>();
+                Button unityButton = buttonObject.GetComponent<Button>();
 
 
                 // A local copy is captured so each listener keeps its own level index.
@@ -77,7 +77,7 @@ public class CGridLevelsContent : MonoBehaviour
                     ImageContainer.sprite = m_SpriteLevelVideo;
                 }
 
-                Transform tickTransform = prefab.transform.Find("Tick");
+                Transform tickTransform = buttonObject.transform.Find("Tick");
 
                 if (tickTransform && tickTransform.gameObject && !m_SceneController.IsLevelSolved(i))
                 {
@@ -91,7 +91,7 @@ public class CGridLevelsContent : MonoBehaviour
             }
             else
             {
-                GameObject prefab = Instantiate(m_PrefabButtonLevelLocked, transform);
+                Instantiate(m_PrefabButtonLevelLocked, transform);
             }
         }
     }

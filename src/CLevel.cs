@@ -1341,10 +1341,10 @@ public class CLevel : MonoBehaviour
       RightPanelGO.SetActive(false);
     }
 
-    GameObject HighlighGridGO = GameObject.Find("ImageBehindGrid");
-    if(HighlighGridGO)
+    GameObject HighlightGridGO = GameObject.Find("ImageBehindGrid");
+    if(HighlightGridGO)
     {
-      HighlighGridGO.SetActive(false);
+      HighlightGridGO.SetActive(false);
     }
 
     GameObject TutorialBkgnd = GameObject.Find("ImageTutorialBkgnd");
@@ -1428,9 +1428,9 @@ public class CLevel : MonoBehaviour
     // Borders
     Vector3[] Corners = new Vector3[4];
     DecoParentRT.GetWorldCorners(Corners);
-    // This is half the width and height of the decoration layer in world units, not its centre
-    // point; it is added to the layer position to get the borders.
-    Vector2 Center = (Corners[2] - Corners[0]) * 0.5f;
+    // Half the width and height of the decoration layer in world units; it is added to the layer
+    // position to get the borders.
+    Vector2 HalfSize = (Corners[2] - Corners[0]) * 0.5f;
 
     // Instantiate the Prefab
     GameObject Deco = Instantiate(DecoPrefab, Vector3.zero, Quaternion.identity);
@@ -1444,8 +1444,8 @@ public class CLevel : MonoBehaviour
     if(0==Side)
     {
       // left
-      Pos.x = Random.Range(-Center.x+DecoParent.transform.position.x, m_UICanvasGrid.m_CellsXMin);
-      Pos.y = Random.Range(-Center.y, Center.y) + DecoParent.transform.position.y;
+      Pos.x = Random.Range(-HalfSize.x+DecoParent.transform.position.x, m_UICanvasGrid.m_CellsXMin);
+      Pos.y = Random.Range(-HalfSize.y, HalfSize.y) + DecoParent.transform.position.y;
       // A decoration drawn across the left grid edge is moved left by half its size so it does not
       // cover the cells.
       if(Pos.x + (Scale/2) > m_UICanvasGrid.m_CellsXMin)
@@ -1456,8 +1456,8 @@ public class CLevel : MonoBehaviour
     else if(1==Side)
     {
       // right
-      Pos.x = Random.Range(m_UICanvasGrid.m_CellsXMax, DecoParent.transform.position.x + Center.x);
-      Pos.y = Random.Range(-Center.y, Center.y) + DecoParent.transform.position.y;
+      Pos.x = Random.Range(m_UICanvasGrid.m_CellsXMax, DecoParent.transform.position.x + HalfSize.x);
+      Pos.y = Random.Range(-HalfSize.y, HalfSize.y) + DecoParent.transform.position.y;
       if (Pos.x - (Scale / 2) < m_UICanvasGrid.m_CellsXMax)
       {
         Pos.x += (Scale / 2);
@@ -1466,8 +1466,8 @@ public class CLevel : MonoBehaviour
     else if(2==Side)
     {
       // top
-      Pos.x = Random.Range(-Center.x, Center.x) + DecoParent.transform.position.x;
-      Pos.y = Random.Range(m_UICanvasGrid.m_CellsYMax, DecoParent.transform.position.y + Center.y);
+      Pos.x = Random.Range(-HalfSize.x, HalfSize.x) + DecoParent.transform.position.x;
+      Pos.y = Random.Range(m_UICanvasGrid.m_CellsYMax, DecoParent.transform.position.y + HalfSize.y);
       if (Pos.y - (Scale / 2) < m_UICanvasGrid.m_CellsYMax)
       {
         Pos.y += (Scale / 2);
@@ -1476,8 +1476,8 @@ public class CLevel : MonoBehaviour
     else
     {
       // bottom
-      Pos.x = Random.Range(-Center.x, Center.x) + DecoParent.transform.position.x;
-      Pos.y = Random.Range(-Center.y+DecoParent.transform.position.y, m_UICanvasGrid.m_CellsYMin);
+      Pos.x = Random.Range(-HalfSize.x, HalfSize.x) + DecoParent.transform.position.x;
+      Pos.y = Random.Range(-HalfSize.y+DecoParent.transform.position.y, m_UICanvasGrid.m_CellsYMin);
       if (Pos.y + (Scale / 2) > m_UICanvasGrid.m_CellsYMin)
       {
         Pos.y -= (Scale / 2);
@@ -1631,27 +1631,27 @@ public class CLevel : MonoBehaviour
       return;
     }
     
-    int NbOrdersInUse = 0;
+    int NbHintableOrders = 0;
     for (int i = 0; i < m_NbOrdersInUse; i++)
     {
-      // The "NbOrderInUse" doesn't count SetDirectionForced
+      // Forced orders are not counted
       if (m_Orders[i].m_Data.m_Type != COrder.EType.SetDirectionForced)
       {
         if(!m_Orders[i].AlreadyHinted())
         {
-          NbOrdersInUse++;
+          NbHintableOrders++;
         }
       }
     }
-    if(NbOrdersInUse < 1)
+    if(NbHintableOrders < 1)
     {
       // Player's a dick!
       return;
     }
 
     // Random.Range with int arguments excludes the upper bound, so RandId runs from 0 to
-    // NbOrdersInUse-1 and picks one of the orders that are neither forced nor already hinted.
-    int RandId = Random.Range(0, NbOrdersInUse); // (0,NbOrderInUse)
+    // NbHintableOrders-1 and picks one of the orders that are neither forced nor already hinted.
+    int RandId = Random.Range(0, NbHintableOrders);
     int OrderId = -1; // The shown order
     int OrderCounter = 0;
     // This walks the same filter as the counting loop above, so the RandId-th matching order is

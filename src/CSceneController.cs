@@ -27,27 +27,26 @@ public class CSceneController : MonoBehaviour
         "Ending"
     };
 
-    // all levels locked state
-    private bool[] m_AllLevelsLockedStatus;
+    // all levels unlocked state
+    private bool[] m_AllLevelsUnlockedStatus;
     // all levels solved state
     private bool[] m_AllLevelsSolvedStatus;
 
     //__________________________________________________________________________
     void Awake()
     {
-        // we initialize all levels locked state
-        m_AllLevelsLockedStatus = new bool[m_AllLevelsNames.Length];
+        // we initialize all levels unlocked state
+        m_AllLevelsUnlockedStatus = new bool[m_AllLevelsNames.Length];
 
         for (int i = 0; i < m_AllLevelsNames.Length; i++)
         {
-            // Note that true in this array means unlocked. The "_l" key holds 1 for an unlocked
-            // level.
-            m_AllLevelsLockedStatus[i] = (1 == PlayerPrefs.GetInt(m_AllLevelsNames[i] + "_l", 0)) ? true : false;
+            // The "_l" key holds 1 for an unlocked level.
+            m_AllLevelsUnlockedStatus[i] = (1 == PlayerPrefs.GetInt(m_AllLevelsNames[i] + "_l", 0)) ? true : false;
 
             // the first 4 levels are always available
             if (i < 4)
             {
-                m_AllLevelsLockedStatus[i] = true;
+                m_AllLevelsUnlockedStatus[i] = true;
             }
         }
 
@@ -180,11 +179,10 @@ public class CSceneController : MonoBehaviour
     public bool IsLevelLocked(int LevelNum)
     {
         // An index outside the list counts as locked, so it cannot be picked.
-        if ((LevelNum < 0) || (LevelNum >= m_AllLevelsLockedStatus.Length))
+        if ((LevelNum < 0) || (LevelNum >= m_AllLevelsUnlockedStatus.Length))
             return true;
 
-        // Negated because the array stores true for unlocked.
-        return !m_AllLevelsLockedStatus[LevelNum];
+        return !m_AllLevelsUnlockedStatus[LevelNum];
     }
 
     //__________________________________________________________________________
@@ -203,7 +201,7 @@ public class CSceneController : MonoBehaviour
         // all levels from the 4th on are locked
         for (int i = 4; i < m_AllLevelsNames.Length; i++)
         {
-            m_AllLevelsLockedStatus[i] = false;
+            m_AllLevelsUnlockedStatus[i] = false;
 
             PlayerPrefs.SetInt(m_AllLevelsNames[i] + "_l", 0);
         }
@@ -236,7 +234,7 @@ public class CSceneController : MonoBehaviour
         if ((LevelNum < 0) || (LevelNum >= m_AllLevelsNames.Length))
             return;
 
-        m_AllLevelsLockedStatus[LevelNum] = true;
+        m_AllLevelsUnlockedStatus[LevelNum] = true;
 
         PlayerPrefs.SetInt(m_AllLevelsNames[LevelNum] + "_l", 1);
     }
