@@ -57,10 +57,9 @@ public class CAssetBullet : MonoBehaviour
     private void Update()
     {
         //move
-        Vector3 DirTemp = new Vector3(0, 1, 0);
         // Translate works in local space, so this moves along the firing direction at m_Velocity
         // units per second.
-        this.transform.Translate(DirTemp * m_Velocity * Time.deltaTime);
+        this.transform.Translate(Vector3.up * m_Velocity * Time.deltaTime);
 
         // deactivate if parent not overlap anymore
         RectTransform RectChild = gameObject.transform as RectTransform;

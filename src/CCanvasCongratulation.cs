@@ -18,7 +18,7 @@ public class CCanvasCongratulation : MonoBehaviour {
 	/// frame. It stops within 0.05 units, since easing alone never lands exactly on the target.
 	/// </summary>
 	System.Collections.IEnumerator SlideImageIn() {
-        Vector3 target = new Vector3(0f, 0f, 0f);
+        Vector3 target = Vector3.zero;
         while ( Vector3.Distance(m_UIImage.transform.localPosition, target) > 0.05f) {
             // The step is 10 * deltaTime, so at 60 fps about a sixth of the gap closes each frame.
             m_UIImage.transform.localPosition = Vector3.Lerp(m_UIImage.transform.localPosition, target, 10 * Time.deltaTime);

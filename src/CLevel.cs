@@ -327,8 +327,6 @@ public class CLevel : MonoBehaviour
   /// </summary>
   public int GetAvailableBank(COrder.EType Type, CGlobalVar.EDirection Direction)
   {
-    int NbOrdersInBank = 0;
-
     for (int i = 0; i < m_BankContainers.Length; i++)
     {
       Vector3 ContainerPos = m_BankContainers[i].transform.position;
@@ -359,7 +357,7 @@ public class CLevel : MonoBehaviour
       }
     }
 
-    return NbOrdersInBank;
+    return 0;
   }
 
   public int GetBankNum(GameObject Bank)
@@ -683,9 +681,7 @@ public class CLevel : MonoBehaviour
       Angle = 90; // Same row so horizontal wall
     }
 
-    GameObject newWall = null;
-
-    newWall = Instantiate(m_PrefabWall, Vector3.zero, Quaternion.AngleAxis(Angle, Vector3.back));
+    GameObject newWall = Instantiate(m_PrefabWall, Vector3.zero, Quaternion.AngleAxis(Angle, Vector3.back));
     if (null == newWall)
     {
       return null;
@@ -704,8 +700,7 @@ public class CLevel : MonoBehaviour
   {
     for (int i = 0; i < m_NbBulletsMax; i++)
     {
-      GameObject bulletGO = null;
-      bulletGO = Instantiate(m_PrefabBullet, Vector3.zero, Quaternion.identity);
+      GameObject bulletGO = Instantiate(m_PrefabBullet, Vector3.zero, Quaternion.identity);
       m_Bullets[i] = bulletGO.GetComponent<CAssetBullet>();
       bulletGO.transform.SetParent(m_UICanvasGrid.transform, true);
     }

@@ -218,10 +218,7 @@ public class CSheep : MonoBehaviour
             m_JumpInstantVelocity = m_JumpInstantVelocity - m_JumpGravity * dt;
             // Only disp.x is used, and it is put on the local Y axis. The sheep moves forward by
             // its horizontal speed, and the arc's height shows only through the scale below.
-            Vector3 V3Disp = new Vector3(1f, 1f, 0f);
-            V3Disp.y *= disp.x;
-            V3Disp.x = 0f;
-            transform.Translate(V3Disp);
+            transform.Translate(new Vector3(0f, disp.x, 0f));
             m_JumpLastPosition += disp;
 
             // Peak height is v*v / (2*g). For example, v = 535 and g = 1070 give 133.75.
@@ -247,8 +244,7 @@ public class CSheep : MonoBehaviour
         else if (m_Status == EStatus.Running)
         {
             // Run
-            Vector3 V3 = new Vector3(0f, 1f, 0f);
-            transform.Translate(V3 * m_Velocity * Time.deltaTime);
+            transform.Translate(Vector3.up * m_Velocity * Time.deltaTime);
         }
 
         if (m_Status == EStatus.Completed)
@@ -262,8 +258,7 @@ public class CSheep : MonoBehaviour
             if (m_TimeAfterCompletion < maxTime)
             {
                 // Run
-                Vector3 V3 = new Vector3(0f, 1f, 0f);
-                transform.Translate(V3 * m_Velocity * Time.deltaTime);
+                transform.Translate(Vector3.up * m_Velocity * Time.deltaTime);
             }
         }
 
@@ -293,10 +288,6 @@ public class CSheep : MonoBehaviour
                 }
                 else
                 {
-                    COrder O = m_Level.GetOrderPutOnCell(m_Cell);
-                    if (O && m_Status != EStatus.Jumping)
-                    {
-                    }
                     // Assets put here?
                     CAsset A = m_Level.GetAssetPutOnCell(m_Cell);
                     if (A)
@@ -315,8 +306,7 @@ public class CSheep : MonoBehaviour
                             case CAsset.EType.BadFarmer:
                                 // Only red sheep kill a bad farmer, and only when they do not come
                                 // from the cell in front of it.
-                                if (KillBadGuyFromBehind(A))
-                                    {}
+                                KillBadGuyFromBehind(A);
                                 break;
 
                             default:

@@ -197,9 +197,7 @@ namespace PrinevoHelpers
 
             // Parsed with the invariant culture, so "1.5" reads the same on every machine locale;
             // a value such as "1,5" throws a FormatException rather than falling back to Default.
-            float a = float.Parse(Attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
-
-            return (a);
+            return float.Parse(Attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
