@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The rules that the level jobs rest on: the grid, the refusals, deaths, the blue, red and green sheep, the hint, win and loss.</summary>
+/// <summary>The rules that play on a level rests on: the grid, the refusals, deaths, the blue, red and green sheep, the hint, win and loss.</summary>
 public class BoardRulesTests : LevelTest
 {
     /// <summary>Opens a board written for the test, as a level file.</summary>

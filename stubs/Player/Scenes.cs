@@ -1,5 +1,5 @@
 // Stand-in for the Unity player's scene files: one builder a scene, making the objects, components, inspector
-// values, prefabs and button wiring that the scripts expect, with blank placeholder art (../../../shared/DESIGN.md).
+// values, prefabs and button wiring that the scripts expect, with blank placeholder art.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

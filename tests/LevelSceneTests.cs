@@ -3,14 +3,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 5 to 15, 17 and 20 of JOBS.md, through the Player's Level scene and typed commands.</summary>
-public class LevelJobsTests : LevelTest
+/// <summary>Playing, tutorials, help and the level flow, through the Player's Level scene and typed commands.</summary>
+public class LevelSceneTests : LevelTest
 {
     static GameObject Find(string name) => GameObject.Find(name);
     static bool Near(Vector2 point, GameObject go) => (point - (Vector2)go.transform.position).magnitude < 1;
 
     [Fact]
-    public void Job05_AnEntryOfTheListOpensItsBoard()
+    public void AnEntryOfTheListOpensItsBoard()
     {
         PlayerPrefs.SetInt("FirstTime", 0);
         PlayerPrefs.SetInt("Level_03_02_l", 1);
@@ -39,7 +39,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job06_TheSelectorLaysAnOrderAndTakesItBack()
+    public void TheSelectorLaysAnOrderAndTakesItBack()
     {
         CLevel level = OpenLevel("Level_02_02");
         Assert.Equal(2, BankCount(level, 0));
@@ -56,7 +56,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job07_DragAndDropTurnsRedOverARefusingCellAndSendsItBack()
+    public void DragAndDropTurnsRedOverARefusingCellAndSendsItBack()
     {
         CLevel level = OpenLevel("Level_02_02");
         Do("tap ButtonDebugInputMode");
@@ -82,7 +82,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job08_RunRescuesTheCaptiveAndCountsIt()
+    public void RunRescuesTheCaptiveAndCountsIt()
     {
         CLevel level = OpenLevel("Level_01_02");
         LaySolution(level);
@@ -94,7 +94,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job09_AWinShowsThePanelSavesTheLevelAndRetrySetsTheBoardUp()
+    public void AWinShowsThePanelSavesTheLevelAndRetrySetsTheBoardUp()
     {
         CLevel level = OpenLevel("Level_01_03");
         LaySolution(level);
@@ -118,7 +118,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job10_ALossSetsTheBoardUpAfterThreeSecondsAndStopAtOnce()
+    public void ALossSetsTheBoardUpAfterThreeSecondsAndStopAtOnce()
     {
         CLevel level = OpenLevel("Level_01_01");
         Assert.Contains("dead!OutOfWorld", Do("tap ButtonRun") + Do("wait 1"));
@@ -136,7 +136,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job11_TheHintComesAfterThreeRunsOrTwoMinutesAndLaysOneOrder()
+    public void TheHintComesAfterThreeRunsOrTwoMinutesAndLaysOneOrder()
     {
         CLevel level = OpenLevel("Level_01_02");
         Assert.Equal("HintGrayed", level.m_ButtonHint.GetComponent<Image>().sprite.name);
@@ -156,7 +156,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job12_TheTutorialHandPointsAtTheMisplacedOrderThenTheSolutionThenRun()
+    public void TheTutorialHandPointsAtTheMisplacedOrderThenTheSolutionThenRun()
     {
         CLevel level = OpenLevel("Level_01_01");
         GameObject hand = Find("TutorialHand");
@@ -177,7 +177,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job13_ATutorialMovesTheBoardShowsItsTextAndContinueOpensItsTwin()
+    public void ATutorialMovesTheBoardShowsItsTextAndContinueOpensItsTwin()
     {
         CLevel level = OpenLevel("Level_01_03_tuto");
         Assert.Equal("Tutorial", Status(level));
@@ -198,7 +198,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job14_HelpOpensEachTutorialInHelpModeAndBackReturnsToHelp()
+    public void HelpOpensEachTutorialInHelpModeAndBackReturnsToHelp()
     {
         Player.Start();
         Do("tap ButtonHelp");
@@ -216,7 +216,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job15_TheTutorialTextFollowsTheChosenLanguage()
+    public void TheTutorialTextFollowsTheChosenLanguage()
     {
         Player.Start();
         Do("tap ButtonOptions");
@@ -236,7 +236,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job15_RandomLevelOpensARandomEntry()
+    public void RandomLevelOpensARandomEntry()
     {
         Player.Start();
         Do("tap ButtonPlus");
@@ -247,7 +247,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job17_EscapeInALevelReturnsToTheList()
+    public void EscapeInALevelReturnsToTheList()
     {
         OpenLevel("Level_04_01");
         Do("key Escape");
@@ -255,7 +255,7 @@ public class LevelJobsTests : LevelTest
     }
 
     [Fact]
-    public void Job20_NextOpensTheFollowingEntryAndAfterTheLastPlaysTheEnding()
+    public void NextOpensTheFollowingEntryAndAfterTheLastPlaysTheEnding()
     {
         CLevel level = OpenLevel("Level_01_05");
         LaySolution(level);

@@ -2,13 +2,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 to 4, 15, 16, 18 and 19 of JOBS.md, through the Player's scenes and typed commands.</summary>
-public class MenuJobsTests : GameTest
+/// <summary>The menus, the videos and the saved settings, through the Player's scenes and typed commands.</summary>
+public class MenuSceneTests : GameTest
 {
     static string Sprite(string name) => GameObject.Find(name).GetComponent<Image>().sprite.name;
 
     [Fact]
-    public void Job01_StartShowsTheMainMenuWithItsMusicAndTheSavedSettings()
+    public void StartShowsTheMainMenuWithItsMusicAndTheSavedSettings()
     {
         Player.Start();
         Assert.Contains("music: Menu", Player.TakePrinted());
@@ -24,7 +24,7 @@ public class MenuJobsTests : GameTest
     }
 
     [Fact]
-    public void Job02_MusicAndSoundsSwitchAndTheSettingLasts()
+    public void MusicAndSoundsSwitchAndTheSettingLasts()
     {
         Player.Start();
         Assert.Contains("music: stop", Do("tap ButtonMusic"));
@@ -38,7 +38,7 @@ public class MenuJobsTests : GameTest
     }
 
     [Fact]
-    public void Job03_PlayShowsTheIntroOnlyTheFirstTime()
+    public void PlayShowsTheIntroOnlyTheFirstTime()
     {
         Player.Start();
         string printed = Do("tap ButtonPlay");
@@ -54,7 +54,7 @@ public class MenuJobsTests : GameTest
     }
 
     [Fact]
-    public void Job04_TheLevelListShowsLocksTicksAndVideosAndEscapeGoesBack()
+    public void TheLevelListShowsLocksTicksAndVideosAndEscapeGoesBack()
     {
         PlayerPrefs.SetInt("FirstTime", 0);
         PlayerPrefs.SetInt("Level_01_02_tuto_s", 1);
@@ -79,7 +79,7 @@ public class MenuJobsTests : GameTest
     }
 
     [Fact]
-    public void Job15_OptionsShowAndSaveTheLanguageOpenTheWebsiteAndChangeTheLocks()
+    public void OptionsShowAndSaveTheLanguageOpenTheWebsiteAndChangeTheLocks()
     {
         PlayerPrefs.SetString("Language", "it");
         Player.Start();
@@ -104,7 +104,7 @@ public class MenuJobsTests : GameTest
     }
 
     [Fact]
-    public void Job15_EndingFromTheOptionsPlaysInTheGameFlow()
+    public void EndingFromTheOptionsPlaysInTheGameFlow()
     {
         Player.Start();
         Do("tap ButtonPlus");
@@ -113,7 +113,7 @@ public class MenuJobsTests : GameTest
     }
 
     [Fact]
-    public void Job16_EscapeSendsTheAppBackAndDeleteAllClearsEverySetting()
+    public void EscapeSendsTheAppBackAndDeleteAllClearsEverySetting()
     {
         PlayerPrefs.SetInt("FirstTime", 0);
         PlayerPrefs.SetInt("Level_03_01_l", 1);
@@ -130,7 +130,7 @@ public class MenuJobsTests : GameTest
     }
 
     [Fact]
-    public void Job18_ProgressLanguageAndSettingsLastToTheNextStart()
+    public void ProgressLanguageAndSettingsLastToTheNextStart()
     {
         Player.Start();
         Do("tap ButtonSounds");
@@ -157,7 +157,7 @@ public class MenuJobsTests : GameTest
     }
 
     [Fact]
-    public void Job19_AReplayedIntroReturnsToTheLevelListAfterItsLength()
+    public void AReplayedIntroReturnsToTheLevelListAfterItsLength()
     {
         PlayerPrefs.SetInt("FirstTime", 0);
         Player.Start();
