@@ -116,10 +116,10 @@ public class CCanvasGrid : MonoBehaviour
             return;
 
         m_InitReady = true;
-        Vector3[] v = new Vector3[4];
-        Canvas c = this.GetComponent<Canvas>();
+        Vector3[] cellCorners = new Vector3[4];
+        Canvas canvas = this.GetComponent<Canvas>();
 
-        m_CanvasScaleFactor = c.scaleFactor;
+        m_CanvasScaleFactor = canvas.scaleFactor;
         // The gap is kept in canvas units, so it is divided by the scale factor once here; calling
         // this twice would shrink it again.
         m_SpaceBetweenCells /= m_CanvasScaleFactor;
@@ -184,9 +184,9 @@ public class CCanvasGrid : MonoBehaviour
                     // we compute world corner in order to store min and max corners of all cells
                     // World corners feed the bounding box of all real cells and the per-cell
                     // centre and size used by CCell.IsInside.
-                    rt.GetWorldCorners(v);
-                    Vector2 centerPos = (v[0]+v[2]) *0.5f;
-                    Vector2 size = v[2] - v[0];
+                    rt.GetWorldCorners(cellCorners);
+                    Vector2 centerPos = (cellCorners[0]+cellCorners[2]) *0.5f;
+                    Vector2 size = cellCorners[2] - cellCorners[0];
                     size.x = Mathf.Abs(size.x);
                     size.y = Mathf.Abs(size.y);
 
@@ -243,10 +243,10 @@ public class CCanvasGrid : MonoBehaviour
             pos_y += m_SpaceBetweenCells + cellsizex / m_CanvasScaleFactor;
         }
 
-        Vector3[] v2 = new Vector3[4];
-        parentRT.GetWorldCorners(v2);
+        Vector3[] gridCorners = new Vector3[4];
+        parentRT.GetWorldCorners(gridCorners);
         // Screen-space centre of the grid; GetCell(Vector3) and GetCellPosition measure from it.
-        m_GridCenterScreenSpace = (v2[0]+v2[2])*0.5f;
+        m_GridCenterScreenSpace = (gridCorners[0]+gridCorners[2])*0.5f;
     }
 
 
